@@ -1,0 +1,60 @@
+namespace BRARERIX
+{
+    using System;
+
+    /// <summary>
+    /// Record for one driving day of a tour; its DateTime fields carry no range checks here.
+    /// </summary>
+    public class DrivingItem
+    {
+        public int Id { get; set; }
+
+        public DateTime DrivingDay { get; set; }
+
+        public string Distribution { get; set; }
+
+        public string Route { get; set; }
+
+        public string Tour { get; set; }
+
+        public string Description { get; set; }
+
+        public DateTime PrepareTime { get; set; }
+
+        public DateTime DepartureTime { get; set; }
+
+        public DateTime EndTime { get; set; }
+
+        public int State { get; set; }
+
+        public string Comment { get; set; }
+
+        // Date initialisierung
+        public DateTime GetInitDate()
+        {
+            // Every call returns the same fixed date, 1 January 1753, as the initial date value.
+            return new DateTime(1753, 1, 1);
+        }
+
+    }
+
+    public class LoginItem
+    {
+        public int Id { get; set; }
+
+        public string Token { get; set; }
+
+    }
+
+    public class UserItem
+    {
+        public string Username { get; set; }
+
+        public string Password { get; set; }
+
+        public string Name { get; set; }
+
+        public int Level { get; set; }
+    }
+
+}
