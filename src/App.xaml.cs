@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
-using BRARERIX.Services;
 
 namespace BRARERIX
 {

@@ -36,7 +36,7 @@ namespace BRARERIX
             if (item == null)
                 return;
             App.DriverContactNo = item.ContactNo;
-            Navigation.PopModalAsync();
+            Navigation.PopAsync();
         }
 
         async void RefreshData()

@@ -16,7 +16,7 @@ namespace BRARERIX
         public static DepartureItemManager DepartureManager { get; private set; }
         private void OpenSettingsView()
         {
-            Navigation.PushModalAsync(new LoginPage());
+            Navigation.PushAsync(new LoginPage(), true);
         }
 
         private void OpenSignUpView()
@@ -41,6 +41,7 @@ namespace BRARERIX
             };
             ToolBarItems.Add(editButton);
             ToolBarItems.Add(new ToolbarItem("Login", "settings.png", () => OpenSettingsView(), ToolbarItemOrder.Secondary, 1));
+            ToolBarItems.Add(new ToolbarItem("Versuchsseite", "settings.png", () => Navigation.PushAsync(new Main2Page()), ToolbarItemOrder.Secondary, 1));
 
 
             return ToolBarItems;

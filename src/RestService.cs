@@ -7,21 +7,6 @@ using Newtonsoft.Json;
 
 namespace BRARERIX
 {
-    // Interface für RestService
-    public interface IRestService
-    {
-        Task<List<DrivingItem>> DrivingsAsync();
-        Task<List<ContactItem>> ContactsAsync();
-        Task<List<DepartureItem>> RefreshDataAsync();
-        Task<List<LoginItem>> LoginAsync();
-        Task<UserItem> UserAsync();
-
-        Task SaveDepartureItemAsync(DepartureItem item, bool isNewItem);
-        Task SaveDrivingItemAsync(DrivingItem item);
-        Task SaveUserItemAsync(UserItem item);
-        Task DeleteTodoItemAsync(string id);
-    }
-
     public class RestService : IRestService
     {
         HttpClient client;

@@ -38,6 +38,16 @@ namespace BRARERIX
 
     }
 
+    /// <summary>
+    /// Values of DrivingItem.State: not yet reported, reported as in order, reported with problems.
+    /// </summary>
+    public static class TourStateTypes
+    {
+        public const int TourStatePending = 0;
+        public const int TourStateOk = 1;
+        public const int TourStateError = 2;
+    }
+
     public class LoginItem
     {
         public int Id { get; set; }

@@ -1,0 +1,81 @@
+// Stand-in for Xamarin.Essentials off a phone: only the members the app calls. The served package
+// throws NotImplementedInReferenceAssemblyException for these outside Android and iOS.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Xamarin.Essentials
+{
+    /// <summary>
+    /// Settings kept in a file (one "key=value" a line), so that they last from one start to the
+    /// next as on a phone. The file is PREFERENCES_FILE, else preferences.txt in the user's data
+    /// folder.
+    /// </summary>
+    public static class Preferences
+    {
+        static readonly object sync = new object();
+
+        static string FilePath =>
+            Environment.GetEnvironmentVariable("PREFERENCES_FILE") ??
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BRARERIX", "preferences.txt");
+
+        public static string Get(string key, string defaultValue)
+        {
+            lock (sync)
+                return Read().TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        public static void Set(string key, string value)
+        {
+            lock (sync)
+            {
+                var values = Read();
+                values[key] = value;
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
+                File.WriteAllLines(FilePath, values.Select(v => v.Key + "=" + v.Value));
+            }
+        }
+
+        static Dictionary<string, string> Read()
+        {
+            var values = new Dictionary<string, string>();
+            if (File.Exists(FilePath))
+                foreach (var line in File.ReadAllLines(FilePath))
+                {
+                    int split = line.IndexOf('=');
+                    if (split > 0)
+                        values[line.Substring(0, split)] = line.Substring(split + 1);
+                }
+            return values;
+        }
+    }
+
+    public enum DisplayOrientation
+    {
+        Unknown,
+        Portrait,
+        Landscape
+    }
+
+    public struct DisplayInfo
+    {
+        public DisplayInfo(double height, DisplayOrientation orientation)
+        {
+            Height = height;
+            Orientation = orientation;
+        }
+
+        public double Height { get; }
+
+        public DisplayOrientation Orientation { get; }
+    }
+
+    /// <summary>
+    /// The phone's screen: upright, 1000 px high, unless the start chooses otherwise.
+    /// </summary>
+    public static class DeviceDisplay
+    {
+        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1000, DisplayOrientation.Portrait);
+    }
+}
