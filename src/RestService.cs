@@ -194,7 +194,7 @@ namespace BRARERIX
                     }
                 }
             }
-            return lContact;
+            return App.Contacts;
         }
 
         // Ausgänge aller Touren abholen

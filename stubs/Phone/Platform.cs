@@ -189,6 +189,8 @@ namespace Phone
                 return;
             shown?.SendDisappearing();
             shown = page;
+            // A page on the screen has its renderer: alerts and action sheets may show from now on.
+            ((IVisualElementController)page).IsPlatformEnabled = true;
             page.SendAppearing();
         }
 
