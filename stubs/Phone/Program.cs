@@ -11,7 +11,8 @@ DeviceDisplay.MainDisplayInfo = new DisplayInfo(
     Environment.GetEnvironmentVariable("SCREEN_ORIENTATION") == "Landscape" ? DisplayOrientation.Landscape : DisplayOrientation.Portrait);
 BRARERIX.App.Speech = new ConsoleSpeech();
 Handset.Init();
-Handset.DialogShown += dialog => Console.WriteLine(Show(dialog));
+Dialog printed = null;
+Handset.DialogShown += dialog => Console.WriteLine(Show(printed = dialog));
 Handset.Launch();
 
 while (true)
@@ -19,7 +20,10 @@ while (true)
     Thread.Sleep(300);
     Console.WriteLine();
     if (Handset.Dialogs.TryPeek(out var open))
-        Console.WriteLine(Show(open));
+    {
+        if (open != printed)
+            Console.WriteLine(Show(printed = open));
+    }
     else
         Console.WriteLine(Handset.Ui.Invoke(() => Screen.Text(Screen.Read(Handset.CurrentPage))));
     Console.Write("> ");
@@ -30,8 +34,8 @@ while (true)
     var split = line.IndexOf(' ');
     string word = split < 0 ? line : line[..split], text = split < 0 ? "" : line[(split + 1)..];
     if (line == "")
-        continue;
-    if (word == "zurück")
+        printed = null;
+    else if (word == "zurück")
         Handset.Back();
     else if (!int.TryParse(word, out var number))
         Console.WriteLine("Eine Nummer, \"zurück\" oder \"ende\".");
