@@ -33,7 +33,7 @@ namespace Phone
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
 
-        public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return true; });
+        public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
 
         /// <summary>Runs the work on the UI thread and waits for its result.</summary>
         public T Invoke<T>(Func<T> work)
@@ -48,6 +48,9 @@ namespace Phone
             });
             return done.Task.GetAwaiter().GetResult();
         }
+
+        /// <summary>Runs the work on the UI thread and waits until it is done.</summary>
+        public void Invoke(Action work) => Invoke(() => { work(); return true; });
     }
 
     /// <summary>An alert or action sheet waiting for the user's choice.</summary>

@@ -42,7 +42,7 @@ while (true)
     else if (Handset.Dialogs.TryPeek(out var dialog))
     {
         if (number >= 1 && number <= dialog.Choices.Length && Handset.Dialogs.TryDequeue(out _))
-            Handset.Ui.Invoke(() => { dialog.Choose(dialog.Choices[number - 1]); return true; });
+            Handset.Ui.Invoke(() => dialog.Choose(dialog.Choices[number - 1]));
     }
     else
         Handset.Ui.Invoke(() =>
@@ -50,7 +50,6 @@ while (true)
             var usable = Screen.Usable(Screen.Read(Handset.CurrentPage));
             if (number >= 1 && number <= usable.Count)
                 usable[number - 1].Use(text);
-            return true;
         });
 }
 

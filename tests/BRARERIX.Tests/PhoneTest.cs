@@ -62,7 +62,6 @@ namespace BRARERIX.Tests
                 App.ConnectionActive = false;
                 App.Drivings = null;
                 App.DriverContactNo = "";
-                return true;
             });
             return Handset.Launch();
         }
@@ -77,6 +76,8 @@ namespace BRARERIX.Tests
         }
 
         protected static T OnUi<T>(Func<T> work) => Handset.Ui.Invoke(work);
+
+        protected static void OnUi(Action work) => Handset.Ui.Invoke(work);
 
         protected static Page CurrentPage => OnUi(() => Handset.CurrentPage);
 
@@ -116,7 +117,6 @@ namespace BRARERIX.Tests
             OnUi(() =>
             {
                 Screen.Usable(Screen.Read(Handset.CurrentPage)).First(t => t.Text.Contains(text)).Use(value);
-                return true;
             });
         }
 
@@ -127,7 +127,6 @@ namespace BRARERIX.Tests
             for (int i = 0; i < values.Length; i++)
                 if (values[i] != null)
                     entries[i].Use(values[i]);
-            return true;
         });
 
         /// <summary>Waits for an alert or action sheet, answers it and gives its message.</summary>
@@ -136,7 +135,7 @@ namespace BRARERIX.Tests
             Dialog dialog = null;
             WaitUntil(() => Handset.Dialogs.TryDequeue(out dialog));
             Assert.Contains(choice, dialog.Choices);
-            OnUi(() => { dialog.Choose(choice); return true; });
+            OnUi(() => dialog.Choose(choice));
             return dialog.Message ?? dialog.Title;
         }
 
