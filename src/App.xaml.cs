@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
@@ -32,7 +33,15 @@ namespace BRARERIX
             Contacts = new List<ContactItem>();
             // Each setting falls back to an empty string when nothing is stored.
             ServiceUser = Preferences.Get("User", "");
-            ServicePass = Preferences.Get("Pass", "");
+            // The password is kept in SecureStorage; one that an earlier version stored in
+            // Preferences is moved there. Task.Run keeps the waits from deadlocking where
+            // SecureStorage would resume on this (the UI) thread.
+            if (Preferences.ContainsKey("Pass"))
+            {
+                Task.Run(() => SecureStorage.SetAsync("Pass", Preferences.Get("Pass", ""))).Wait();
+                Preferences.Remove("Pass");
+            }
+            ServicePass = Task.Run(() => SecureStorage.GetAsync("Pass")).Result ?? "";
             ServiceMandant = Preferences.Get("Mandant", "");
             // The token is never restored from preferences, so every start needs a fresh login.
             ServiceToken = "";

@@ -44,16 +44,32 @@ namespace BRARERIX
                 departureItem.DriverContact = "";
             }
             // isNewItem, fixed at construction, tells the manager whether to insert or update.
-            await App.DepartureManager.SaveDepartureAsync(departureItem, isNewItem);
-            // The page only closes after the save completes; if saving throws, the async void
-            // handler lets the exception escape and the page stays open.
+            try
+            {
+                await App.DepartureManager.SaveDepartureAsync(departureItem, isNewItem);
+            }
+            catch (Exception)
+            {
+                // The page stays open, so the save can be tried again.
+                await DisplayAlert("Fehler", "Die Abfahrt konnte nicht gespeichert werden.", "Ok");
+                return;
+            }
+            // The page only closes after the save completes.
             await Navigation.PopAsync();
         }
 
         async void OnDeleteActivated(object sender, EventArgs e)
         {
             var pairingItem = (DepartureItem)BindingContext;
-            await App.DepartureManager.DeleteTaskAsync(pairingItem);
+            try
+            {
+                await App.DepartureManager.DeleteTaskAsync(pairingItem);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Fehler", "Die Abfahrt konnte nicht gelöscht werden.", "Ok");
+                return;
+            }
             await Navigation.PopAsync();
         }
         void OnCancelActivated(object sender, EventArgs e)

@@ -18,7 +18,16 @@ namespace BRARERIX
             // throws.
             var driving = (DrivingItem)BindingContext;
             App.Drivings[0] = driving;
-            await App.DepartureManager.SaveDrivingAsync(App.Drivings[0]);
+            try
+            {
+                await App.DepartureManager.SaveDrivingAsync(App.Drivings[0]);
+            }
+            catch (Exception)
+            {
+                // The page stays open, so the save can be tried again.
+                await DisplayAlert("Fehler", "Die Bemerkung konnte nicht gespeichert werden.", "Ok");
+                return;
+            }
             // Leaves the page only after the save has completed.
             await Navigation.PopAsync();
         }

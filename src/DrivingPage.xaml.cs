@@ -18,8 +18,9 @@ namespace BRARERIX
 #pragma warning disable CS4014
 
 
-            // Fire-and-forget load; App.Drivings[0] is used by every handler below. If a button is
-            // pressed before this finishes or with an empty list, indexing it throws.
+            // Fire-and-forget load; App.Drivings[0] is used by every handler below. Until it has
+            // loaded, or when it failed, App.Drivings is null: the view model then shows no step
+            // button, and the menu handlers refuse.
             App.DepartureManager.GetDrivingsAsync();
 #pragma warning restore CS4014
 
@@ -60,6 +61,11 @@ namespace BRARERIX
 
         async void ResetToPrepare()
         {
+            if (App.Drivings == null)
+            {
+                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+                return;
+            }
             // Once the tour has been reported as Ok or Error, it can no longer be reset.
             if (App.Drivings[0].State != TourStateTypes.TourStatePending)
             {
@@ -103,6 +109,11 @@ namespace BRARERIX
 
         async void ResetToDriving()
         {
+            if (App.Drivings == null)
+            {
+                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+                return;
+            }
             if (App.Drivings[0].State != TourStateTypes.TourStatePending)
             {
                 await DisplayAlert("Abbruch", "Die Fahrt ist schon gemeldet, ein Zurücksetzen ist nicht mehr möglich", "Zurück");
@@ -173,15 +184,27 @@ namespace BRARERIX
             SaveValues();
         }
         /// <summary>
-        /// async void, so callers cannot await it. The save runs in the background and exceptions
-        /// are not returned to the caller.
+        /// async void, so callers cannot await it. The save runs in the background; a failed save
+        /// is shown as an alert.
         /// </summary>
         async void SaveValues()
         {
-            await App.DepartureManager.SaveDrivingAsync(App.Drivings[0]);
+            try
+            {
+                await App.DepartureManager.SaveDrivingAsync(App.Drivings[0]);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Fehler", "Die Tour konnte nicht gespeichert werden.", "Ok");
+            }
         }
         async void CaptureComment()
         {
+            if (App.Drivings == null)
+            {
+                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+                return;
+            }
             var detailPage = new DrivingCommentPage();
             detailPage.BindingContext = App.Drivings[0];
 

@@ -13,12 +13,13 @@ namespace BRARERIX
             InitializeComponent();
 
             loginname.Text = Preferences.Get("User", "");
-            password.Text = Preferences.Get("Pass", "");
+            // App.ServicePass holds the password from SecureStorage since the start.
+            password.Text = App.ServicePass;
             mandant.Text = Preferences.Get("Mandant", "");
             colorcode.Text = Preferences.Get("Colorcode", "1");
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         {
             var log = loginname.Text;
             var pass = password.Text;
@@ -31,7 +32,7 @@ namespace BRARERIX
             {
                 Preferences.Set("User", log);
                 App.ServiceUser = log;
-                Preferences.Set("Pass", pass);
+                await SecureStorage.SetAsync("Pass", pass);
                 App.ServicePass = pass;
                 Preferences.Set("Mandant", mand);
                 App.ServiceMandant = mand;

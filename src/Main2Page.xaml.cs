@@ -9,10 +9,9 @@ namespace BRARERIX
     public partial class Main2Page : ContentPage
     {
         /// <summary>
-        /// Starts false on every page creation and is never read back from Preferences, so the
-        /// first tap always stores "Yes".
+        /// Starts from the stored "Vib" setting, so the first tap turns it the other way.
         /// </summary>
-        public bool vibOn = false;
+        public bool vibOn = Preferences.Get("Vib", "No") == "Yes";
         public Main2Page()
         {
             InitializeComponent();

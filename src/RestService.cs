@@ -41,7 +41,8 @@ namespace BRARERIX
             {
 
 
-                var uri = new Uri(string.Format(RestUrlLogin, App.ServiceUser, App.ServicePass, App.ServiceMandant));
+                // Zugangsdaten maskiert, damit Zeichen wie & + # die Anfrage nicht verändern
+                var uri = new Uri(string.Format(RestUrlLogin, Uri.EscapeDataString(App.ServiceUser), Uri.EscapeDataString(App.ServicePass), Uri.EscapeDataString(App.ServiceMandant)));
                 try
                 {
                     HttpResponseMessage response = await client.GetAsync(uri);
@@ -154,7 +155,8 @@ namespace BRARERIX
                 }
                 catch (Exception ex)
                 {
-                    // Error from the service
+                    // Error from the service: Touren unbekannt, nicht leer
+                    lDrivings = null;
                 }
             }
             // Rasten von Touren als Public Variable, da nur Alle auf einmal
@@ -243,13 +245,13 @@ namespace BRARERIX
                 HttpResponseMessage response = null;
                 response = await client.PutAsync(uri, content);
 
-                if (response.IsSuccessStatusCode)
-                {
-                }
+                // Ein abgelehntes Speichern ist ein Fehler
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception ex)
             {
-                // Error from the service
+                // Error from the service: an den Aufrufer weitergeben
+                throw;
             }
         }
 
@@ -264,13 +266,13 @@ namespace BRARERIX
                 HttpResponseMessage response = null;
                 response = await client.PutAsync(uri, content);
 
-                if (response.IsSuccessStatusCode)
-                {
-                }
+                // Ein abgelehntes Speichern ist ein Fehler
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception ex)
             {
-                // Error from the service
+                // Error from the service: an den Aufrufer weitergeben
+                throw;
             }
         }
 
@@ -306,13 +308,13 @@ namespace BRARERIX
                     response = await client.PutAsync(uri, content);
                 }
 
-                if (response.IsSuccessStatusCode)
-                {
-                }
+                // Ein abgelehntes Speichern ist ein Fehler
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception ex)
             {
-                // Error from the service
+                // Error from the service: an den Aufrufer weitergeben
+                throw;
             }
         }
 
@@ -323,14 +325,13 @@ namespace BRARERIX
             {
                 var response = await client.DeleteAsync(uri);
 
-                if (response.IsSuccessStatusCode)
-                {
-
-                }
+                // Ein abgelehntes Löschen ist ein Fehler
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception ex)
             {
-                // Error from the service
+                // Error from the service: an den Aufrufer weitergeben
+                throw;
             }
         }
     }

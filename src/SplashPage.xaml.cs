@@ -118,7 +118,7 @@ namespace BRARERIX
                 }
                 else
                 {
-                    Userinfo = App.ServiceUser + ":::" + App.ServicePass + ":::"+l.ToString()+":::"+DeviceDisplay.MainDisplayInfo.Height.ToString();
+                    Userinfo = App.ServiceUser + ":::"+l.ToString()+":::"+DeviceDisplay.MainDisplayInfo.Height.ToString();
                 }
             // auf externen Token prüfen
             if (l % 300 == 0)

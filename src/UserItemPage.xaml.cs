@@ -39,12 +39,21 @@ namespace BRARERIX
             var user = (UserItem)BindingContext;
             App.User = user;
 
-            // The password goes into Preferences under "Pass" before the server call, so it stays
-            // on the device even if SaveUserAsync throws.
+            // The password goes into SecureStorage under "Pass" before the server call, so it
+            // stays on the device even if SaveUserAsync throws.
             App.ServicePass = App.User.Password;
-            Preferences.Set("Pass", App.ServicePass);
+            await SecureStorage.SetAsync("Pass", App.ServicePass);
  
-            await App.DepartureManager.SaveUserAsync(App.User);
+            try
+            {
+                await App.DepartureManager.SaveUserAsync(App.User);
+            }
+            catch (Exception)
+            {
+                // The page stays open, so the save can be tried again.
+                await DisplayAlert("Fehler", "Die Benutzerdaten konnten nicht gespeichert werden.", "Ok");
+                return;
+            }
 
             await Navigation.PopAsync();
         }

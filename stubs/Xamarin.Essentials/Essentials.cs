@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
@@ -14,30 +15,68 @@ namespace Xamarin.Essentials
     /// </summary>
     public static class Preferences
     {
-        static readonly object sync = new object();
-
-        static string FilePath =>
+        internal static readonly KeyValueFile Store = new KeyValueFile(() =>
             Environment.GetEnvironmentVariable("PREFERENCES_FILE") ??
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BRARERIX", "preferences.txt");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BRARERIX", "preferences.txt"));
 
-        public static string Get(string key, string defaultValue)
+        public static string Get(string key, string defaultValue) => Store.Get(key, defaultValue);
+
+        public static void Set(string key, string value) => Store.Set(key, value);
+
+        public static bool ContainsKey(string key) => Store.Get(key, null) != null;
+
+        public static void Remove(string key) => Store.Set(key, null);
+    }
+
+    /// <summary>
+    /// The phone's secure storage (keystore, keychain) is not here: its values are kept in a file of
+    /// their own, securestorage.txt beside the preferences file.
+    /// </summary>
+    public static class SecureStorage
+    {
+        static readonly KeyValueFile file = new KeyValueFile(() =>
+            Path.Combine(Path.GetDirectoryName(Path.GetFullPath(Preferences.Store.FilePath)), "securestorage.txt"));
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(file.Get(key, null));
+
+        public static Task SetAsync(string key, string value)
+        {
+            file.Set(key, value);
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>A file of "key=value" lines; setting null removes the key.</summary>
+    class KeyValueFile
+    {
+        static readonly object sync = new object();
+        readonly Func<string> path;
+
+        public KeyValueFile(Func<string> path) => this.path = path;
+
+        public string FilePath => path();
+
+        public string Get(string key, string defaultValue)
         {
             lock (sync)
                 return Read().TryGetValue(key, out var value) ? value : defaultValue;
         }
 
-        public static void Set(string key, string value)
+        public void Set(string key, string value)
         {
             lock (sync)
             {
                 var values = Read();
-                values[key] = value;
+                if (value == null)
+                    values.Remove(key);
+                else
+                    values[key] = value;
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
                 File.WriteAllLines(FilePath, values.Select(v => v.Key + "=" + v.Value));
             }
         }
 
-        static Dictionary<string, string> Read()
+        Dictionary<string, string> Read()
         {
             var values = new Dictionary<string, string>();
             if (File.Exists(FilePath))

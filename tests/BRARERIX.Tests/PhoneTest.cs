@@ -35,7 +35,7 @@ namespace BRARERIX.Tests
 
         protected PhoneTest()
         {
-            Environment.SetEnvironmentVariable("PREFERENCES_FILE", Path.GetTempFileName());
+            Environment.SetEnvironmentVariable("PREFERENCES_FILE", Path.Combine(Directory.CreateTempSubdirectory().FullName, "preferences.txt"));
             DeviceDisplay.MainDisplayInfo = new DisplayInfo(1000, DisplayOrientation.Portrait);
             server.Store = Seed();
             Spoken.Clear();
@@ -45,10 +45,14 @@ namespace BRARERIX.Tests
 
         protected static Store Saved => server.Store;
 
-        protected static void StoreLogin(string user, string password, string mandant, string colorcode = "1")
+        /// <summary>Stores a login as the Login page does, or as versions before SecureStorage did.</summary>
+        protected static void StoreLogin(string user, string password, string mandant, string colorcode = "1", bool earlierVersion = false)
         {
             Preferences.Set("User", user);
-            Preferences.Set("Pass", password);
+            if (earlierVersion)
+                Preferences.Set("Pass", password);
+            else
+                SecureStorage.SetAsync("Pass", password).Wait();
             Preferences.Set("Mandant", mandant);
             Preferences.Set("Colorcode", colorcode);
         }
@@ -73,6 +77,15 @@ namespace BRARERIX.Tests
             Start();
             Tap("Weiter");
             WaitFor("Tour: ");
+        }
+
+        /// <summary>Runs the steps while the given address of RestService points at a port where nothing answers.</summary>
+        protected static void WhileDown(ref string address, Action steps)
+        {
+            var kept = address;
+            address = kept.Replace(Constants.BaseAddressAPI, "http://127.0.0.1:9/api/");
+            try { steps(); }
+            finally { address = kept; }
         }
 
         protected static T OnUi<T>(Func<T> work) => Handset.Ui.Invoke(work);

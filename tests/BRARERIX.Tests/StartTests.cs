@@ -17,14 +17,21 @@ namespace BRARERIX.Tests
             Assert.DoesNotContain("Weiter", ScreenText);
         }
 
-        [Fact]
-        public void StoredLogin_ConnectsAndShowsUserAndWeiter()
+        [Theory]
+        [InlineData("geheim1", false)]
+        [InlineData("ge&he+im#1", false)]
+        [InlineData("geheim1", true)]
+        public void StoredLogin_ConnectsAndShowsUserAndWeiter(string password, bool earlierVersion)
         {
-            StoreLogin("fritz", "geheim1", "Nord");
+            Saved.Users.Single(u => u.Username == "fritz").Password = password;
+            StoreLogin("fritz", password, "Nord", earlierVersion: earlierVersion);
             Start();
             WaitFor("verbunden", whole: true);
             WaitFor("fritz  Fritz Fahrer  Ebene 2", whole: true);
             WaitFor("[Knopf] Weiter");
+            // The password is kept in SecureStorage only, also one that an earlier version stored.
+            Assert.False(Preferences.ContainsKey("Pass"));
+            Assert.Equal(password, SecureStorage.GetAsync("Pass").Result);
         }
 
         [Theory]
@@ -36,23 +43,18 @@ namespace BRARERIX.Tests
             Start();
             WaitFor(status, whole: true);
             Assert.DoesNotContain("Weiter", ScreenText);
+            Assert.DoesNotContain(password, ScreenText);
         }
 
         [Fact]
         public void WebserviceDown_ShowsUnterbrochen()
         {
-            var address = RestService.RestUrlLogin;
-            RestService.RestUrlLogin = "http://127.0.0.1:9/api/Login?User={0}&Passphrase={1}&Mandant={2}";
-            try
+            StoreLogin("fritz", "geheim1", "Nord");
+            WhileDown(ref RestService.RestUrlLogin, () =>
             {
-                StoreLogin("fritz", "geheim1", "Nord");
                 Start();
                 WaitFor("unterbrochen", whole: true);
-            }
-            finally
-            {
-                RestService.RestUrlLogin = address;
-            }
+            });
         }
 
         [Theory]

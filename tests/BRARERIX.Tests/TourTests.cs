@@ -28,7 +28,8 @@ namespace BRARERIX.Tests
             Tap("Speichern");
             Assert.IsType<SplashPage>(CurrentPage);
             Assert.Equal(("fritz", "geheim1", "Nord", "1"),
-                (Preferences.Get("User", ""), Preferences.Get("Pass", ""), Preferences.Get("Mandant", ""), Preferences.Get("Colorcode", "")));
+                (Preferences.Get("User", ""), SecureStorage.GetAsync("Pass").Result, Preferences.Get("Mandant", ""), Preferences.Get("Colorcode", "")));
+            Assert.False(Preferences.ContainsKey("Pass"));
             WaitFor("verbunden", seconds: 7, whole: true);
             WaitFor("[Knopf] Weiter");
         }
@@ -72,6 +73,33 @@ namespace BRARERIX.Tests
             WaitFor("[Knopf] Fertig");
             WaitUntil(() => Tour.State == TourStateTypes.TourStateOk);
             Assert.Single(ScreenText.Split('\n'), l => l.Contains("[Knopf]"));
+        }
+
+        [Fact]
+        public void TourStep_FailedSaveIsShown()
+        {
+            StartTour();
+            WhileDown(ref RestService.RestUrlDriving, () =>
+            {
+                Tap("[Knopf] Bereit");
+                Assert.Equal("Die Tour konnte nicht gespeichert werden.", Answer("Ok"));
+            });
+            Assert.Equal(unset, Tour.PrepareTime);
+        }
+
+        [Fact]
+        public void TourRequestFails_ShowsUnbekanntAndMenuRefuses()
+        {
+            StoreLogin("fritz", "geheim1", "Nord");
+            Start();
+            WhileDown(ref RestService.RestUrlDriving, () =>
+            {
+                Tap("Weiter");
+                WaitFor("unbekannt", whole: true);
+            });
+            Tap("[Menü] Rücksetzen auf Bereit");
+            Assert.Equal("Es ist keine Tour geladen", Answer("Zurück"));
+            Assert.DoesNotContain("[Knopf]", ScreenText);
         }
 
         [Fact]
@@ -136,6 +164,20 @@ namespace BRARERIX.Tests
         }
 
         [Fact]
+        public void Comment_FailedSaveIsShownAndPageStays()
+        {
+            StartTour();
+            Tap("[Menü] Bemerkung");
+            Type("Rampe gesperrt");
+            WhileDown(ref RestService.RestUrlDriving, () =>
+            {
+                Tap("Speichern");
+                Assert.Equal("Die Bemerkung konnte nicht gespeichert werden.", Answer("Ok"));
+            });
+            Assert.IsType<DrivingCommentPage>(CurrentPage);
+        }
+
+        [Fact]
         public void UserData_InvalidInputTurnsSpeichernOff()
         {
             StartTour();
@@ -159,10 +201,26 @@ namespace BRARERIX.Tests
             WaitUntil(() => CurrentPage is DrivingPage);
             var user = Saved.Users.Single(u => u.Username == "fritz");
             Assert.Equal(("Fritz Fuhrmann", "neu123"), (user.Name, user.Password));
-            Assert.Equal("neu123", Preferences.Get("Pass", ""));
+            Assert.Equal("neu123", SecureStorage.GetAsync("Pass").Result);
+            Assert.False(Preferences.ContainsKey("Pass"));
 
             Start();
             WaitFor("fritz  Fritz Fuhrmann  Ebene 2", whole: true);
+        }
+
+        [Fact]
+        public void UserData_FailedSaveIsShownAndPageStays()
+        {
+            StartTour();
+            Tap("[Menü] Benutzer");
+            Type("Fritz Fuhrmann", "neu123");
+            WhileDown(ref RestService.RestUrlUser, () =>
+            {
+                Tap("[Knopf] Speichern");
+                Assert.Equal("Die Benutzerdaten konnten nicht gespeichert werden.", Answer("Ok"));
+            });
+            Assert.IsType<UserItemPage>(CurrentPage);
+            Assert.Equal("Fritz Fahrer", Saved.Users.Single(u => u.Username == "fritz").Name);
         }
     }
 }

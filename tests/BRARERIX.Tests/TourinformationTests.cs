@@ -67,6 +67,20 @@ namespace BRARERIX.Tests
         }
 
         [Fact]
+        public void DepartureEdit_FailedSaveIsShownAndPageStays()
+        {
+            OpenDeparture("offen 4711");
+            Tap("[Schalter] aus");
+            WhileDown(ref RestService.RestUrlDeparture, () =>
+            {
+                Tap("[Knopf] Speichern");
+                Assert.Equal("Die Abfahrt konnte nicht gespeichert werden.", Answer("Ok"));
+            });
+            Assert.IsType<DepartureItemPage>(CurrentPage);
+            Assert.False(Departure("1").Departed);
+        }
+
+        [Fact]
         public void DepartureEdit_NotDepartedWithoutDriverStoresNoTimeAndNoDriver()
         {
             OpenDeparture("Abfahrt 4712");
@@ -86,6 +100,19 @@ namespace BRARERIX.Tests
             WaitUntil(() => CurrentPage is DepartureListPage);
             Assert.Null(Departure("3"));
             WaitUntil(() => !ScreenText.Contains("4720"));
+        }
+
+        [Fact]
+        public void DepartureDelete_FailureIsShownAndPageStays()
+        {
+            OpenDeparture("offen 4720");
+            WhileDown(ref RestService.RestUrlDeparture, () =>
+            {
+                Tap("[Knopf] Löschen");
+                Assert.Equal("Die Abfahrt konnte nicht gelöscht werden.", Answer("Ok"));
+            });
+            Assert.IsType<DepartureItemPage>(CurrentPage);
+            Assert.NotNull(Departure("3"));
         }
 
         [Fact]
