@@ -60,6 +60,8 @@ namespace BRARERIX.Tests
         /// <summary>A new start of the app: a new process has these at their first values.</summary>
         protected static App Start()
         {
+            // A login that the last test started and left running would set its token afterwards.
+            WaitUntil(() => !App.ConnectionActive);
             Handset.Ui.Invoke(() =>
             {
                 App.ServiceTokenFailure = 0;
