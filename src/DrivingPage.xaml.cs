@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -59,13 +60,21 @@ namespace BRARERIX
             return items;
         }
 
+        /// <summary>
+        /// False, after telling the driver so, while no tour is loaded (App.Drivings is null).
+        /// </summary>
+        async Task<bool> TourLoaded()
+        {
+            if (App.Drivings != null)
+                return true;
+            await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+            return false;
+        }
+
         async void ResetToPrepare()
         {
-            if (App.Drivings == null)
-            {
-                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+            if (!await TourLoaded())
                 return;
-            }
             // Once the tour has been reported as Ok or Error, it can no longer be reset.
             if (App.Drivings[0].State != TourStateTypes.TourStatePending)
             {
@@ -109,11 +118,8 @@ namespace BRARERIX
 
         async void ResetToDriving()
         {
-            if (App.Drivings == null)
-            {
-                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+            if (!await TourLoaded())
                 return;
-            }
             if (App.Drivings[0].State != TourStateTypes.TourStatePending)
             {
                 await DisplayAlert("Abbruch", "Die Fahrt ist schon gemeldet, ein Zurücksetzen ist nicht mehr möglich", "Zurück");
@@ -200,11 +206,8 @@ namespace BRARERIX
         }
         async void CaptureComment()
         {
-            if (App.Drivings == null)
-            {
-                await DisplayAlert("Abbruch", "Es ist keine Tour geladen", "Zurück");
+            if (!await TourLoaded())
                 return;
-            }
             var detailPage = new DrivingCommentPage();
             detailPage.BindingContext = App.Drivings[0];
 
