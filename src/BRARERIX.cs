@@ -437,7 +437,7 @@ namespace BRARERIX
         public event PropertyChangedEventHandler PropertyChanged;
         string dataexists = "B";
 
-        bool button1Visisble = false;
+        bool button1Visible = false;
 
         public Main2ViewModel()
         {
@@ -508,13 +508,13 @@ namespace BRARERIX
         {
             get
             {
-                return button1Visisble;
+                return button1Visible;
             }
             set
             {
-                if (button1Visisble != value)
+                if (button1Visible != value)
                 {
-                    button1Visisble = value;
+                    button1Visible = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged.Invoke(this, new PropertyChangedEventArgs(nameof(Button1Visible)));

@@ -76,8 +76,8 @@ namespace BRARERIX
         string status = "keine Verbindung";
         string userinfo = "";
 
-        bool buttonStartVisisble = false;
-        bool buttonStartNotVisisble = false;
+        bool buttonStartVisible = false;
+        bool buttonStartNotVisible = false;
         bool isLandscape;
         bool isPortrait;
         /// <summary>
@@ -213,7 +213,7 @@ namespace BRARERIX
                 }
                 ButtonStartNotVisible= !ButtonStartVisible;
                 // nicht visible nach Eigenschaft setzen
-                if (buttonStartNotVisisble == buttonStartVisisble)
+                if (buttonStartNotVisible == buttonStartVisible)
                 {
                     ButtonStartNotVisible = !ButtonStartVisible;
                 }
@@ -306,15 +306,15 @@ namespace BRARERIX
         {
             set
             {
-                if (buttonStartVisisble != value)
+                if (buttonStartVisible != value)
                 {
-                    buttonStartVisisble = value;
+                    buttonStartVisible = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("ButtonStartVisible"));
                 }
             }
             get
             {
-                return buttonStartVisisble;
+                return buttonStartVisible;
             }
         }
 
@@ -322,9 +322,9 @@ namespace BRARERIX
         {
             set
             {
-                if (buttonStartNotVisisble != value)
+                if (buttonStartNotVisible != value)
                 {
-                    buttonStartNotVisisble = value;
+                    buttonStartNotVisible = value;
                     PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("ButtonStartNotVisible"));
                 }
             }
@@ -333,7 +333,7 @@ namespace BRARERIX
                 
                 // The getter derives its value from the start-button flag, so it always reads as
                 // its opposite.
-                return !buttonStartVisisble ;
+                return !buttonStartVisible ;
             }
         }
         public bool IsLandscape
