@@ -99,7 +99,7 @@ namespace BRARERIX
     {
         DateTime dateTime;
         public event PropertyChangedEventHandler PropertyChanged;
-        private int l = 0;
+        private int ticks = 0;
 
         // für Tourenübersicht
         enum DRIVINGSTATE { unbekannt=-1,ohne_Angabe,Bereitgestellt,Fahren,Beendet,Gemeldet };
@@ -129,7 +129,7 @@ namespace BRARERIX
             // stays at its default until the first tick, because the constructor does not set it.
             Device.StartTimer(TimeSpan.FromSeconds(1), () => {
                 DateTime = DateTime.Now;
-                l++;
+                ticks++;
 
                 // The chain below always assigns state, so the cast start value never reaches the
                 // switch.

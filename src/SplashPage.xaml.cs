@@ -99,7 +99,7 @@ namespace BRARERIX
         {
             // Updating DateTime Now
             DateTime = DateTime.Now;
-            // Runs once per second and l counts the ticks, so the modulo checks below are
+            // Runs once per second and ticks counts them, so the modulo checks below are
             // intervals in seconds: 300 ticks is about five minutes.
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
@@ -110,7 +110,7 @@ namespace BRARERIX
                 {
                     Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
                 }
-                l = l + 1;
+                ticks = ticks + 1;
                 if (App.User.Level != 0 && App.User.Name != "")
                 {
                     Userinfo = App.ServiceUser + "  " + App.User.Name + "  Ebene " + App.User.Level.ToString();
@@ -118,10 +118,10 @@ namespace BRARERIX
                 }
                 else
                 {
-                    Userinfo = App.ServiceUser + ":::"+l.ToString()+":::"+DeviceDisplay.MainDisplayInfo.Height.ToString();
+                    Userinfo = App.ServiceUser + ":::"+ticks.ToString()+":::"+DeviceDisplay.MainDisplayInfo.Height.ToString();
                 }
             // auf externen Token prüfen
-            if (l % 300 == 0)
+            if (ticks % 300 == 0)
                 {
                     // Every 300th tick a login is retried unless the code is 1 (verbunden) or a
                     // connection is already running.
@@ -135,7 +135,7 @@ namespace BRARERIX
                 }
                 // With code 2 (neue Zugangsdaten) the login is retried every fifth tick rather
                 // than every 300th.
-                if (l % 5 == 0)
+                if (ticks % 5 == 0)
                 {
                     if (App.ServiceTokenFailure == 2)
                     {
@@ -147,7 +147,7 @@ namespace BRARERIX
                 }
                 // Font sizes are set once, on the first tick, from the screen height in pixels; a
                 // height of 1000 gets 16/20/28/32.
-                if (l==1)
+                if (ticks==1)
                 {
                     double height = DeviceDisplay.MainDisplayInfo.Height;
                     if (height < 800)
@@ -186,7 +186,7 @@ namespace BRARERIX
                 }
                 Status = c.ToString().Replace("_", " ") + " " + extra;
 
-                if (l % 5 == 0)
+                if (ticks % 5 == 0)
                 {
                     //  eigenen Token abfragen und Benutzerdaten abrufen
                     if (!App.ConnectionActive && App.ServiceToken != "" && (App.User.Username == "" || App.User.Username == null))
@@ -219,7 +219,7 @@ namespace BRARERIX
                 }
 
 
-                if (l==1)
+                if (ticks==1)
                 { 
                     isLandscape = false;
                 }
@@ -369,9 +369,9 @@ namespace BRARERIX
 
 
         /// <summary>
-        /// Tick counter, raised once per timer callback; l == 1 marks the first tick.
+        /// Tick counter, raised once per timer callback; ticks == 1 marks the first tick.
         /// </summary>
-        int l = 0;
+        int ticks = 0;
 
     
     }
