@@ -33,7 +33,7 @@ namespace BRARERIX
             return restService.UserAsync();
         }
 
-        public Task<List<DepartureItem>> GetTasksAsync()
+        public Task<List<DepartureItem>> GetDeparturesAsync()
         {
             return restService.RefreshDataAsync();
         }
@@ -53,9 +53,9 @@ namespace BRARERIX
             return restService.SaveDepartureItemAsync(item, isNewItem);
         }
 
-        public Task DeleteTaskAsync(DepartureItem item)
+        public Task DeleteDepartureAsync(DepartureItem item)
         {
-            return restService.DeleteTodoItemAsync(item.Id);
+            return restService.DeleteDepartureItemAsync(item.Id);
         }
     }
 }

@@ -60,10 +60,10 @@ namespace BRARERIX
 
         async void OnDeleteActivated(object sender, EventArgs e)
         {
-            var pairingItem = (DepartureItem)BindingContext;
+            var departureItem = (DepartureItem)BindingContext;
             try
             {
-                await App.DepartureManager.DeleteTaskAsync(pairingItem);
+                await App.DepartureManager.DeleteDepartureAsync(departureItem);
             }
             catch (Exception)
             {
@@ -78,8 +78,8 @@ namespace BRARERIX
         }
         void OnSpeakActivated(object sender, EventArgs e)
         {
-            DepartureItem note = (DepartureItem)BindingContext;
-            App.Speech.Speak(note.Route + " " + note.Tour);
+            DepartureItem departureItem = (DepartureItem)BindingContext;
+            App.Speech.Speak(departureItem.Route + " " + departureItem.Tour);
         }
     }
 }

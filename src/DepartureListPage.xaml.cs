@@ -14,7 +14,7 @@ namespace BRARERIX
         {
             base.OnAppearing();
             // Runs on every appearance, so returning from the detail page reloads the list.
-            listView.ItemsSource = await App.DepartureManager.GetTasksAsync();
+            listView.ItemsSource = await App.DepartureManager.GetDeparturesAsync();
             // Not awaited, so contacts load in the background while the list is already shown.
             App.DepartureManager.GetContactsAsync();
         }
@@ -45,17 +45,17 @@ namespace BRARERIX
             depItem.Description = i.Description;
             depItem.DepartureTime = i.DepartureTime;
             depItem.Departed = i.Departed;
-            DepartureItemPage nabvItem = new DepartureItemPage(false)
+            DepartureItemPage detailPage = new DepartureItemPage(false)
             {
                 BindingContext = depItem,
             };
 
-            Navigation.PushAsync(nabvItem);
+            Navigation.PushAsync(detailPage);
         }
 
         async void RefreshData()
         {
-            listView.ItemsSource = await App.DepartureManager.GetTasksAsync();
+            listView.ItemsSource = await App.DepartureManager.GetDeparturesAsync();
         }
     }
 }

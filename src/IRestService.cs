@@ -59,7 +59,7 @@ namespace BRARERIX
         /// <summary>
         /// Namensgebung zum serverseitigen Löschen einer vorhandenen Beförderung
         /// </summary>
-        Task DeleteTodoItemAsync(string id);
+        Task DeleteDepartureItemAsync(string id);
 
 
     }

@@ -318,7 +318,7 @@ namespace BRARERIX
             }
         }
 
-        public async Task DeleteTodoItemAsync(string id)
+        public async Task DeleteDepartureItemAsync(string id)
         {
             var uri = new Uri(string.Format(RestUrlDeparture, "/" + id, App.ServiceToken));
             try
