@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -34,9 +33,7 @@ namespace BRARERIX
         {
             base.OnAppearing();
             ToolbarItems.Clear();
-            List<ToolbarItem> Button = new List<ToolbarItem>();
-            Button = GetToolBarItems().ToList();
-            foreach (var tool in Button)
+            foreach (var tool in GetToolBarItems())
             {
                 ToolbarItems.Add(tool);
             }

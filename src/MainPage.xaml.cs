@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -70,9 +69,7 @@ namespace BRARERIX
             // The toolbar is rebuilt on every appearance, so clearing first keeps items from being
             // added again each time the page is shown.
             ToolbarItems.Clear();
-            List<ToolbarItem> ToolBarItems = new List<ToolbarItem>();
-            ToolBarItems = GetToolBarItems().ToList();
-            foreach (ToolbarItem t in ToolBarItems)
+            foreach (ToolbarItem t in GetToolBarItems())
             {
                 ToolbarItems.Add(t);
             }

@@ -242,8 +242,7 @@ namespace BRARERIX
                 # endregion
                 string json = JsonConvert.SerializeObject(lTrans);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage response = null;
-                response = await client.PutAsync(uri, content);
+                HttpResponseMessage response = await client.PutAsync(uri, content);
 
                 // Ein abgelehntes Speichern ist ein Fehler
                 response.EnsureSuccessStatusCode();
@@ -263,8 +262,7 @@ namespace BRARERIX
             {
                 string json = JsonConvert.SerializeObject(rItem);
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage response = null;
-                response = await client.PutAsync(uri, content);
+                HttpResponseMessage response = await client.PutAsync(uri, content);
 
                 // Ein abgelehntes Speichern ist ein Fehler
                 response.EnsureSuccessStatusCode();

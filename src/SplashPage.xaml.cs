@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -27,9 +26,7 @@ namespace BRARERIX
             // Clearing first keeps repeated appearances from stacking duplicate entries, and it
             // also drops the entry declared in the XAML.
             ToolbarItems.Clear();
-            List<ToolbarItem> buttons = new List<ToolbarItem>();
-            buttons = GetToolBarItems().ToList();
-            foreach (var button in buttons)
+            foreach (var button in GetToolBarItems())
             {
                 ToolbarItems.Add(button);
             }
