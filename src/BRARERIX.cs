@@ -156,12 +156,12 @@ namespace BRARERIX
                     {
                         state = DRIVINGSTATE.Fahren;
                     } 
-                    else if (((App.Drivings[0].PrepareTime != cInitdate) && (App.Drivings[0].DepartureTime != cInitdate)) && ((App.Drivings[0].EndTime != cInitdate)) && ((App.Drivings[0].State==0)))
+                    else if (((App.Drivings[0].PrepareTime != cInitdate) && (App.Drivings[0].DepartureTime != cInitdate)) && ((App.Drivings[0].EndTime != cInitdate)) && ((App.Drivings[0].State == TourStateTypes.TourStatePending)))
 
                     {
                         state = DRIVINGSTATE.Beendet;
                     } 
-                    else if (((App.Drivings[0].PrepareTime != cInitdate) && (App.Drivings[0].DepartureTime != cInitdate)) && ((App.Drivings[0].EndTime != cInitdate)) && ((App.Drivings[0].State != 0)))
+                    else if (((App.Drivings[0].PrepareTime != cInitdate) && (App.Drivings[0].DepartureTime != cInitdate)) && ((App.Drivings[0].EndTime != cInitdate)) && ((App.Drivings[0].State != TourStateTypes.TourStatePending)))
                     {
                         state = DRIVINGSTATE.Gemeldet;
                     }

@@ -147,7 +147,7 @@ namespace BRARERIX
                         lItem.PrepareTime = lItem.GetInitDate();
                         lItem.DepartureTime = lItem.GetInitDate();
                         lItem.EndTime = lItem.GetInitDate();
-                        lItem.State = 0;
+                        lItem.State = TourStateTypes.TourStatePending;
                         lItem.Comment = "";
                         lDrivings.Add(lItem);
                     }
