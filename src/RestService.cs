@@ -225,53 +225,37 @@ namespace BRARERIX
         public async Task SaveDrivingItemAsync(DrivingItem rItem)
         {
             var uri = new Uri(string.Format(RestUrlDriving, "/" + rItem.Tour, App.ServiceToken));
-            try
-            {
-                # region Daten aus Ausgang in Transferobjekt schreiben
-                DrivingItem lTrans = new DrivingItem();
-                lTrans.Id = rItem.Id;
-                lTrans.DrivingDay = rItem.DrivingDay;
-                lTrans.Route = rItem.Route;
-                lTrans.Tour = rItem.Tour;
-                lTrans.Distribution = rItem.Distribution;
-                lTrans.PrepareTime = rItem.PrepareTime;
-                lTrans.DepartureTime = rItem.DepartureTime;
-                lTrans.EndTime = rItem.EndTime;
-                lTrans.State = rItem.State;
-                lTrans.Comment = rItem.Comment;
-                # endregion
-                string json = JsonConvert.SerializeObject(lTrans);
-                var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage response = await client.PutAsync(uri, content);
+            # region Daten aus Ausgang in Transferobjekt schreiben
+            DrivingItem lTrans = new DrivingItem();
+            lTrans.Id = rItem.Id;
+            lTrans.DrivingDay = rItem.DrivingDay;
+            lTrans.Route = rItem.Route;
+            lTrans.Tour = rItem.Tour;
+            lTrans.Distribution = rItem.Distribution;
+            lTrans.PrepareTime = rItem.PrepareTime;
+            lTrans.DepartureTime = rItem.DepartureTime;
+            lTrans.EndTime = rItem.EndTime;
+            lTrans.State = rItem.State;
+            lTrans.Comment = rItem.Comment;
+            # endregion
+            string json = JsonConvert.SerializeObject(lTrans);
+            var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            HttpResponseMessage response = await client.PutAsync(uri, content);
 
-                // Ein abgelehntes Speichern ist ein Fehler
-                response.EnsureSuccessStatusCode();
-            }
-            catch (Exception ex)
-            {
-                // Error from the service: an den Aufrufer weitergeben
-                throw;
-            }
+            // Ein abgelehntes Speichern ist ein Fehler
+            response.EnsureSuccessStatusCode();
         }
 
         // Userdaten an den Server speichern
         public async Task SaveUserItemAsync(UserItem rItem)
         {
             var uri = new Uri(string.Format(RestUrlUser, string.Empty, App.ServiceToken));
-            try
-            {
-                string json = JsonConvert.SerializeObject(rItem);
-                var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage response = await client.PutAsync(uri, content);
+            string json = JsonConvert.SerializeObject(rItem);
+            var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            HttpResponseMessage response = await client.PutAsync(uri, content);
 
-                // Ein abgelehntes Speichern ist ein Fehler
-                response.EnsureSuccessStatusCode();
-            }
-            catch (Exception ex)
-            {
-                // Error from the service: an den Aufrufer weitergeben
-                throw;
-            }
+            // Ein abgelehntes Speichern ist ein Fehler
+            response.EnsureSuccessStatusCode();
         }
 
 
@@ -280,57 +264,41 @@ namespace BRARERIX
         {
             var uri = new Uri(string.Format(RestUrlDeparture, "/" + rItem.Id, App.ServiceToken));
 
-            try
+            # region Daten aus Ausgang in Transferobjekt schreiben
+            DepartureItem lTrans = new DepartureItem();
+            lTrans.Id = rItem.Id;
+            lTrans.Token = rItem.Token;
+            lTrans.DeliveryDay = rItem.DeliveryDay;
+            lTrans.Route = rItem.Route;
+            lTrans.Tour = rItem.Tour;
+            lTrans.Description = rItem.Description;
+            lTrans.DepartureTime = rItem.DepartureTime;
+            lTrans.Departed = rItem.Departed;
+            lTrans.DriverContact = rItem.DriverContact;
+            # endregion
+            string json = JsonConvert.SerializeObject(lTrans);
+            var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+            HttpResponseMessage response = null;
+            if (isNewItem)
             {
-                # region Daten aus Ausgang in Transferobjekt schreiben
-                DepartureItem lTrans = new DepartureItem();
-                lTrans.Id = rItem.Id;
-                lTrans.Token = rItem.Token;
-                lTrans.DeliveryDay = rItem.DeliveryDay;
-                lTrans.Route = rItem.Route;
-                lTrans.Tour = rItem.Tour;
-                lTrans.Description = rItem.Description;
-                lTrans.DepartureTime = rItem.DepartureTime;
-                lTrans.Departed = rItem.Departed;
-                lTrans.DriverContact = rItem.DriverContact;
-                # endregion
-                string json = JsonConvert.SerializeObject(lTrans);
-                var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                HttpResponseMessage response = null;
-                if (isNewItem)
-                {
-                    response = await client.PostAsync(uri, content);
-                }
-                else
-                {
-                    response = await client.PutAsync(uri, content);
-                }
+                response = await client.PostAsync(uri, content);
+            }
+            else
+            {
+                response = await client.PutAsync(uri, content);
+            }
 
-                // Ein abgelehntes Speichern ist ein Fehler
-                response.EnsureSuccessStatusCode();
-            }
-            catch (Exception ex)
-            {
-                // Error from the service: an den Aufrufer weitergeben
-                throw;
-            }
+            // Ein abgelehntes Speichern ist ein Fehler
+            response.EnsureSuccessStatusCode();
         }
 
         public async Task DeleteDepartureItemAsync(string id)
         {
             var uri = new Uri(string.Format(RestUrlDeparture, "/" + id, App.ServiceToken));
-            try
-            {
-                var response = await client.DeleteAsync(uri);
+            var response = await client.DeleteAsync(uri);
 
-                // Ein abgelehntes Löschen ist ein Fehler
-                response.EnsureSuccessStatusCode();
-            }
-            catch (Exception ex)
-            {
-                // Error from the service: an den Aufrufer weitergeben
-                throw;
-            }
+            // Ein abgelehntes Löschen ist ein Fehler
+            response.EnsureSuccessStatusCode();
         }
     }
 }
